@@ -9,7 +9,7 @@ namespace TorreRio.Core.Models
 	/// Per-SIM-slot settings serialized as JSON; slot 1 maps to the unsuffixed fields and slot 2 to
 	/// the fields ending in 2.
 	/// </summary>
-	public class ApplicationSettings : ISettings
+	public partial class ApplicationSettings : ISettings
 	{
 		#region Ctor & Members
 

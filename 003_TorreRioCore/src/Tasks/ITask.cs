@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace TorreRio.Core.Tasks
+{
+    public interface ITask
+    {
+        Task<bool> Run();
+    }
+}
