@@ -172,9 +172,9 @@ namespace TorreRio.Droid.BackgroundServices
                         {
                             if (!deviceService.HasActiveSubscription(slot))
                             {
-                                // This ends the whole slot loop, so slots after the first one
-                                // without an active subscription are not started at all.
-                                break;
+                                // Only this slot is skipped, so the slots after one without an
+                                // active subscription still start.
+                                continue;
                             }
                             
                             PhoneStateListenerFlags flags = PhoneStateListenerFlags.None;
@@ -489,9 +489,9 @@ namespace TorreRio.Droid.BackgroundServices
                 notificationManager.CreateNotificationChannel(notificationChannel);
             }
 			
-            // Flags 0 means neither immutable nor mutable is given, which Android 12 and later
-            // reject.
-            PendingIntent pendingIntent = PendingIntent.GetActivity(this, 0, new Intent(this, typeof(MainActivity)), 0);
+            // Android 12 and later reject a PendingIntent that is neither immutable nor mutable; the
+            // notification's intent is never changed, so it is immutable.
+            PendingIntent pendingIntent = PendingIntent.GetActivity(this, 0, new Intent(this, typeof(MainActivity)), PendingIntentFlags.Immutable);
             
             Notification.Builder builder;
             if (Build.VERSION.SdkInt >= BuildVersionCodes.O)

@@ -4,6 +4,7 @@ using Android.Content;
 using Android.OS;
 using Android.Provider;
 using Android.Runtime;
+using Android.Telephony;
 using Android.Views;
 using Android.Widget;
 using TorreRio.Droid.Services.Logging;
@@ -26,7 +27,10 @@ namespace TorreRio.Droid.Infrastructure
             // are created per resolve; the logger's buffer is static, so they still share it.
             builder.RegisterType<DroidSettingsService>().As<ISettingsService>().SingleInstance();
             builder.RegisterType<DroidPermissionService>().As<IPermissionService>();
-            builder.RegisterType<DroidDeviceSingleSimService>().As<IDeviceService>().As<IDroidDeviceService>().SingleInstance();
+            // The multi-SIM receiver and listener act only with the multi-SIM service, so a phone
+            // with more than one SIM slot gets it.
+            var telephonyManager = (TelephonyManager)Application.Context.GetSystemService(Context.TelephonyService);
+            builder.RegisterType(telephonyManager.PhoneCount > 1 ? typeof(DroidDeviceMultiSimService) : typeof(DroidDeviceSingleSimService)).As<IDeviceService>().As<IDroidDeviceService>().SingleInstance();
             builder.RegisterType<DroidLogger>().As<ILogger>();
         }
     }

@@ -46,9 +46,8 @@ namespace TorreRio.Droid.Listeners
 				throw new System.Exception($"No active subscription for slot '{slot}'");
 			}
 
-			// The listener's private subscription id field is set by reflection so that callbacks
-			// come from this SIM. The slot number itself is written to it, not the subscription
-			// id.
+			// The listener's private subscription id field is set by reflection to this SIM's
+			// subscription id, so that callbacks come from this SIM.
 			Field mfield = Class.Superclass.GetDeclaredField("mSubId");
 
 			if (mfield == null)
@@ -57,7 +56,7 @@ namespace TorreRio.Droid.Listeners
 			}
 
 			mfield.Accessible = true;
-			mfield.Set(this, slot);
+			mfield.Set(this, si.SubscriptionId);
 
 			_slot = slot;
 		}

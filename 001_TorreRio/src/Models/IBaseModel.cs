@@ -1,0 +1,9 @@
+using System;
+
+namespace TorreRio.Models
+{
+    public interface IBaseModel
+    {
+        bool SetProperty<T>(ref T backingStore, T value, string propertyName, Action onChanged);
+    }
+}

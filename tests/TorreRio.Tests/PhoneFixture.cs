@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using System.Threading;
+using Android.StandIn;
+using Xunit;
+
+namespace TorreRio.Tests
+{
+    /// <summary>
+    /// The one stand-in phone of the test process: a one-SIM phone booted once, in a temporary data
+    /// folder. A test that uses the phone or the engine ensures it first, since the engine reads the
+    /// phone when it is created.
+    /// </summary>
+    public static class PhoneFixture
+    {
+        private static readonly object _lock = new object();
+        private static bool _booted;
+
+        public static void Ensure()
+        {
+            lock (_lock)
+            {
+                if (_booted)
+                {
+                    return;
+                }
+                Phone.Boot(Path.Combine(Path.GetTempPath(), "TorreRio.Tests." + Guid.NewGuid().ToString("N")));
+                Phone.WaitForIdle();
+                _booted = true;
+            }
+        }
+
+        /// <summary>
+        /// Waits for what the app does off the main thread (the service's loops, the checker's start).
+        /// </summary>
+        public static void WaitUntil(Func<bool> condition, int timeoutMilliseconds = 15000)
+        {
+            var deadline = DateTime.Now.AddMilliseconds(timeoutMilliseconds);
+            while (!condition() && DateTime.Now < deadline)
+            {
+                Thread.Sleep(50);
+            }
+            Assert.True(condition(), "The condition was not met in time.");
+        }
+    }
+}
