@@ -2,15 +2,19 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using TorreRio.Core.Helpers;
+using Xamarin.Forms.Platform.Android;
 
 namespace TorreRio.Droid
 {
     [Activity(Label = "TorreRio", MainLauncher = true)]
-    public class MainActivity : Activity
+    public class MainActivity : FormsAppCompatActivity
     {
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+
+            Forms.Init(this, savedInstanceState);
+            LoadApplication(new App());
         }
 
         /// <summary>

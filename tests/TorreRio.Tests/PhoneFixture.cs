@@ -24,6 +24,8 @@ namespace TorreRio.Tests
                 {
                     return;
                 }
+                // The app's HTTP client takes the proxy when first used, which the boot can lead to.
+                ServerFixture.Ensure();
                 Phone.Boot(Path.Combine(Path.GetTempPath(), "TorreRio.Tests." + Guid.NewGuid().ToString("N")));
                 Phone.WaitForIdle();
                 _booted = true;

@@ -10,6 +10,8 @@ using Xamarin.Forms.Platform.Android;
 using ECEntry = TorreRio.Controls.AdvancedEntry;
 using EContentView = Xamarin.Forms.ContentView;
 
+[assembly: ExportRenderer(typeof(AdvancedEntry), typeof(TorreRio.Droid.Renderers.AdvancedEntryRenderer))]
+
 namespace TorreRio.Droid.Renderers
 {
     /// <summary>

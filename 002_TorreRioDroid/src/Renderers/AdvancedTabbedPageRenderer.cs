@@ -3,6 +3,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android.AppCompat;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(TorreRio.AppTabbedPage), typeof(TorreRio.Droid.Renderers.AdvancedTabbedPageRenderer))]
+
 
 namespace TorreRio.Droid.Renderers
 {

@@ -10,6 +10,8 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(AdvancedWebView), typeof(AdvancedWebViewRenderer))]
+
 namespace TorreRio.Droid.Renderers
 {
     /// <summary>

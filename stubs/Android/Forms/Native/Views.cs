@@ -1,5 +1,6 @@
-// Stands in for android.view.View and android.widget.EditText: the native views that the renderers
-// create, holding what the renderers set on them (padding, background).
+// Stands in for android.view.View, android.widget.EditText and android.text.InputTypes: the native
+// views that the renderers create, holding what the renderers set on them (padding, background,
+// the keyboard's input type).
 using Android.Content;
 using Android.Graphics.Drawables;
 
@@ -41,5 +42,16 @@ namespace Android.Widget
         public EditText(Context context) : base(context)
         {
         }
+
+        public Android.Text.InputTypes InputType { get; set; } = Android.Text.InputTypes.ClassText;
+    }
+}
+
+namespace Android.Text
+{
+    public enum InputTypes
+    {
+        ClassText = 1,
+        ClassNumber = 2
     }
 }

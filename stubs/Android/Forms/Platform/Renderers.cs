@@ -5,6 +5,7 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Android.Content;
+using Android.Text;
 using Android.Webkit;
 using AView = Android.Views.View;
 using AWebView = Android.Webkit.WebView;
@@ -134,6 +135,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 SetNativeControl(CreateNativeControl());
             }
+            Control.InputType = e.NewElement.Keyboard == Keyboard.Numeric || e.NewElement.Keyboard == Keyboard.Telephone ? InputTypes.ClassNumber : InputTypes.ClassText;
         }
     }
 

@@ -79,13 +79,18 @@ namespace Android.StandIn
         }
 
         /// <summary>
-        /// The activity shows the application; what an earlier activity showed is gone.
+        /// The activity shows the application; what an earlier activity showed, its popups too, is
+        /// gone.
         /// </summary>
         internal static void Show(Activity activity, Application application)
         {
             lock (_dialogs)
             {
                 _dialogs.Clear();
+            }
+            while (TopPopup != null)
+            {
+                PopupNavigation.Instance.PopAsync();
             }
             _shown = new List<Page>();
             _activity = activity;
@@ -267,13 +272,26 @@ namespace Android.StandIn
             }
         }
 
-        private static void PrintIfChanged(string screen)
+        /// <summary>
+        /// A change that the page made by itself in a few of its lines (a status refreshed by a
+        /// timer) prints only those lines, marked with ~.
+        /// </summary>
+        private static void PrintIfChanged(string screen, bool bySelf = false)
         {
-            if (screen != _printed)
+            if (screen == _printed)
             {
-                _printed = screen;
-                Output.Write(screen);
+                return;
             }
+            var before = (_printed ?? "").Split('\n');
+            var after = screen.Split('\n');
+            var changed = after.Except(before).ToList();
+            _printed = screen;
+            if (bySelf && before[0] == after[0] && before.Length == after.Length && changed.Count <= 3)
+            {
+                changed.ForEach(l => Output.WriteLine("~ " + l));
+                return;
+            }
+            Output.Write(screen);
         }
 
         private static string Render()
@@ -287,17 +305,12 @@ namespace Android.StandIn
             var page = chain[chain.Count - 1];
             string title = chain.Select(p => p.Title).LastOrDefault(t => !string.IsNullOrEmpty(t));
             text.AppendLine($"=== {(title == null ? page.GetType().Name : $"{title} ({page.GetType().Name})")} ===");
-            var sight = new Sight();
-            foreach (var item in page.ToolbarItems)
-            {
-                sight.Targets.Add((item.Text, item, null));
-            }
             if (page.ToolbarItems.Count > 0)
             {
                 text.AppendLine("toolbar: " + string.Join(" ", page.ToolbarItems.Select(i => $"[{i.Text}]")));
             }
             var lines = new List<string>();
-            sight.Add(page, lines);
+            new Sight().Add(page, lines);
             lines.ForEach(l => text.AppendLine(l));
             var tabbedPage = chain.OfType<TabbedPage>().LastOrDefault();
             if (tabbedPage != null)
@@ -365,7 +378,7 @@ namespace Android.StandIn
                         return;
                     case InputView input:
                         Entries.Add(input);
-                        lines.Add($"entry {Entries.Count} ({input.Placeholder}): {input.Text}");
+                        lines.Add($"entry {Entries.Count}{(string.IsNullOrEmpty(input.Placeholder) ? "" : $" ({input.Placeholder})")}: {input.Text}");
                         return;
                     case ActivityIndicator indicator:
                         if (indicator.IsRunning)
@@ -470,7 +483,7 @@ namespace Android.StandIn
                         // Printed once it has stayed the same for a look.
                         if (now == previous)
                         {
-                            PrintIfChanged(now);
+                            PrintIfChanged(now, true);
                         }
                         previous = now;
                     }
