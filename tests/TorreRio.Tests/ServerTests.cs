@@ -137,17 +137,19 @@ namespace TorreRio.Tests
             var queueId = await ServerFixture.PairSlot1();
             var logger = EngineContext.Current.Resolve<ILogger>();
             await logger.ProcessBuffer(1, true);
-            Settings.GetGatewaySettings(1).LogLoopCount = 3;
+            // Far from the count, so nothing else that the app logs meanwhile makes the batch.
+            Settings.GetGatewaySettings(1).LogLoopCount = 1000;
             string Logs() => ServerFixture.Queue(queueId)["Logs"].ToString();
 
             logger.Debug(1, "below the minimum level");
             logger.Info(1, "first");
-            logger.Info(1, "second");
             await Task.Delay(300);
             Assert.DoesNotContain("first", Logs());
 
-            logger.Info(1, "third");
-            PhoneFixture.WaitUntil(() => Logs().Contains("first") && Logs().Contains("third"));
+            Settings.GetGatewaySettings(1).LogLoopCount = 2;
+            logger.Info(1, "second");
+            PhoneFixture.WaitUntil(() => Logs().Contains("first") && Logs().Contains("second"));
+            Settings.GetGatewaySettings(1).LogLoopCount = 1000;
             logger.Error(1, "failure", new Exception("inner"));
             PhoneFixture.WaitUntil(() => Logs().Contains("failure"));
             logger.Info(1, "forced");

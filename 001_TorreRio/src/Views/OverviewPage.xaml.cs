@@ -61,7 +61,7 @@ namespace TorreRio.Views
             {
                 await SaveShouldServiceRun(true);
             }
-            await StartStopService(start, Slot);
+            await Welcome3Page.StartStopService(start, Slot);
             if (!start)
             {
                 await SaveShouldServiceRun(false);
@@ -76,31 +76,6 @@ namespace TorreRio.Views
             ApplicationSettings settings = EngineContext.Current.ApplicationSettings;
             settings.SetShouldServiceRun(value, Slot);
             await EngineContext.Current.Resolve<ISettingsService>().SaveSettings(settings);
-        }
-
-        /// <summary>
-        /// As Welcome3Page.StartStopService, awaited so the refresh after it sees the result.
-        /// </summary>
-        private async Task StartStopService(bool start, int slot)
-        {
-            IDeviceService deviceService = EngineContext.Current.Resolve<IDeviceService>();
-
-            if (!deviceService.CanSendSMSBackgroundTaskStart())
-            {
-                return;
-            }
-
-            bool isRuning = await deviceService.IsSendSMSBackgroundTaskRunning();
-            string message = $"from app [slot:{slot}]";
-            if (!start && isRuning)
-            {
-                await deviceService.StopSendSMSBackgroundTask(message);
-            }
-            else if (start && !isRuning)
-            {
-                await deviceService.StartSendSMSBackgroundTask(message);
-                deviceService.ScheduleTaskChecker();
-            }
         }
     }
 }

@@ -115,7 +115,7 @@ namespace TorreRio.Views
             await Browser.OpenAsync("http://www.sms-portal.example/login");
         }
 
-        public async void StartStopService(bool start, int slot)
+        public static async System.Threading.Tasks.Task StartStopService(bool start, int slot)
         {
             IDeviceService deviceService = EngineContext.Current.Resolve<IDeviceService>();
 
