@@ -143,7 +143,7 @@ namespace TorreRio.Tests
         }
 
         [Fact]
-        public async Task CheckerJob_RestartsAServiceThatShouldRun()
+        public async Task CheckerJobAndWorker_RestartAServiceThatShouldRun()
         {
             await SetSlot(1, "queue-1", true);
             try
@@ -156,6 +156,10 @@ namespace TorreRio.Tests
                 PhoneFixture.WaitUntil(() => Phone.IsServiceRunning(typeof(EndlessService)));
                 // The job scheduled the next check.
                 Assert.Contains(typeof(CheckerJobService), Phone.ScheduledJobs);
+
+                await StopService();
+                Phone.RunPeriodicWork();
+                PhoneFixture.WaitUntil(() => Phone.IsServiceRunning(typeof(EndlessService)));
             }
             finally
             {

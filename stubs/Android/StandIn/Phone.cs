@@ -427,20 +427,6 @@ namespace Android.StandIn
         }
 
         /// <summary>
-        /// The notifications shown, by id.
-        /// </summary>
-        public static IReadOnlyList<Notification> Notifications
-        {
-            get
-            {
-                lock (_lock)
-                {
-                    return _notifications.Values.ToList();
-                }
-            }
-        }
-
-        /// <summary>
         /// The screens of other apps that the app opened (settings pages, choosers), oldest first.
         /// </summary>
         public static IReadOnlyList<Intent> StartedActivities
