@@ -1,6 +1,7 @@
 // Stands in for the gateway's API server: the queues the phones are paired with, each with its
 // gateway settings, the messages waiting to be sent and everything the phones report back, all
-// kept in memory; plus the mobile version info and a few admin calls to feed and read it.
+// kept in memory; plus the mobile version info, the portal's two pages that the app shows and a
+// few admin calls to feed and read it.
 // The phone reaches it through its proxy setting, so requests arrive in absolute form
 // (GET http://api.galravex.example/queues/... HTTP/1.1); Kestrel routes those by their path.
 
@@ -111,6 +112,18 @@ namespace GalraVexServer
                     return Json(new { Mobile = mobileVersion });
                 }
             });
+
+            #endregion
+
+            #region [portal pages]
+
+            // The portal's pages that the app's tabs show in a web view: a plain page each, with a
+            // file input, on the portal's host only.
+            foreach (var (path, title) in new[] { ("/phone-sync", "Phone sync"), ("/statistics", "Statistics") })
+            {
+                app.MapGet(path, () => Results.Content($"<title>{title}</title><input type=\"file\" multiple>", "text/html"))
+                    .RequireHost("www.galravex.example");
+            }
 
             #endregion
 

@@ -85,6 +85,7 @@ namespace TorreRio.Tests
             }
             finally
             {
+                await PhoneFixture.StopService();
                 await SetSlot(1, "", false);
             }
         }
@@ -110,7 +111,7 @@ namespace TorreRio.Tests
 
                 PhoneFixture.WaitUntil(() => LoopsRanSince(2, since));
                 Assert.Equal(1, Phone.ListenerCount(2));
-                await StopService();
+                await PhoneFixture.StopService();
             }
             finally
             {
@@ -137,7 +138,7 @@ namespace TorreRio.Tests
             }
             finally
             {
-                await StopService();
+                await PhoneFixture.StopService();
                 await SetSlot(1, "", false);
             }
         }
@@ -157,13 +158,13 @@ namespace TorreRio.Tests
                 // The job scheduled the next check.
                 Assert.Contains(typeof(CheckerJobService), Phone.ScheduledJobs);
 
-                await StopService();
+                await PhoneFixture.StopService();
                 Phone.RunPeriodicWork();
                 PhoneFixture.WaitUntil(() => Phone.IsServiceRunning(typeof(EndlessService)));
             }
             finally
             {
-                await StopService();
+                await PhoneFixture.StopService();
                 await SetSlot(1, "", false);
             }
         }
@@ -257,12 +258,6 @@ namespace TorreRio.Tests
                 && engine.ApplicationDiagnosticsReadSMS.GetValue(slot).LastReadLoop > since
                 && engine.ApplicationDiagnosticsRunRequestQueue.GetValue(slot).LastRunRequestQueueLoop > since
                 && engine.ApplicationDiagnosticsLog.GetValue(slot).LastLogLoop > since;
-        }
-
-        private static async Task StopService()
-        {
-            await EngineContext.Current.Resolve<IDeviceService>().StopSendSMSBackgroundTask("test");
-            PhoneFixture.WaitUntil(() => !Phone.IsServiceRunning(typeof(EndlessService)));
         }
     }
 }

@@ -1,7 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.StandIn;
+using TorreRio.Core.Infrastructure;
+using TorreRio.Core.Services.Platforms;
+using TorreRio.Droid.BackgroundServices;
 using Xunit;
 
 namespace TorreRio.Tests
@@ -43,6 +48,30 @@ namespace TorreRio.Tests
                 Thread.Sleep(50);
             }
             Assert.True(condition(), "The condition was not met in time.");
+        }
+
+        /// <summary>
+        /// Stops the background service, if it runs, and waits until its loops have ended: they
+        /// look at the service's state only between rounds, LOOP_TIMESPAN apart, and each flushes
+        /// its slot's log as it ends, which a later test must not meet.
+        /// </summary>
+        public static async Task StopService()
+        {
+            var engine = EngineContext.Current;
+            var stopped = DateTime.MinValue;
+            if (Phone.IsServiceRunning(typeof(EndlessService)))
+            {
+                stopped = DateTime.Now;
+                await engine.Resolve<IDeviceService>().StopSendSMSBackgroundTask("test");
+                WaitUntil(() => !Phone.IsServiceRunning(typeof(EndlessService)));
+            }
+            // Every loop stamps its diagnostics at each round.
+            DateTime LastRound() => new[] { 1, 2 }.SelectMany(slot => new[]
+            {
+                engine.ApplicationDiagnosticsSendSMS.GetValue(slot).LastSendLoop, engine.ApplicationDiagnosticsReadSMS.GetValue(slot).LastReadLoop,
+                engine.ApplicationDiagnosticsRunRequestQueue.GetValue(slot).LastRunRequestQueueLoop, engine.ApplicationDiagnosticsLog.GetValue(slot).LastLogLoop
+            }).Append(stopped).Max();
+            WaitUntil(() => DateTime.Now - LastRound() > EndlessService.LOOP_TIMESPAN + TimeSpan.FromMilliseconds(300));
         }
     }
 }

@@ -38,6 +38,7 @@ namespace TorreRio.Tests
             Phone.LaunchApp();
             _listener = EngineContext.Current.Resolve<IDroidDeviceService>().GetPhoneStateListener(1, out var flags);
             TelephonyManager.Listen(_listener, flags);
+            Phone.WaitForIdle();
         }
 
         public void Dispose()
@@ -77,8 +78,10 @@ namespace TorreRio.Tests
             var queueId = await ServerFixture.PairSlot1();
             await ServerFixture.AddMessage(queueId, "+420444555666", "Wait");
             Phone.SetSignalLevel(1, 0);
+            Phone.WaitForIdle();
             Assert.False(await new SendSMSTask(1).Run());
             Phone.SetSignalLevel(1, 1);
+            Phone.WaitForIdle();
             Phone.NetworkOn = false;
             Assert.False(await new SendSMSTask(1).Run());
             Assert.Single(Received(queueId, "Outbox"));

@@ -48,11 +48,7 @@ namespace TorreRio.Tests
             settings.SetQueueId(queueId, 1);
             settings.SetShouldServiceRun(false, 1);
             await EngineContext.Current.Resolve<ISettingsService>().SaveSettings(settings);
-            if (Phone.IsServiceRunning(typeof(EndlessService)))
-            {
-                await EngineContext.Current.Resolve<IDeviceService>().StopSendSMSBackgroundTask("test");
-                PhoneFixture.WaitUntil(() => !Phone.IsServiceRunning(typeof(EndlessService)));
-            }
+            await PhoneFixture.StopService();
         }
 
         /// <summary>
@@ -190,7 +186,7 @@ namespace TorreRio.Tests
             await Launch(await NewQueue());
             Screen.WaitFor("tabs:");
 
-            foreach (var tab in new[] { "Sync", "Statistics" })
+            foreach (var (tab, title) in new[] { ("Sync", "Phone sync"), ("Statistics", "Statistics") })
             {
                 Do($"tab {tab}", "picked");
                 var page = Assert.IsAssignableFrom<BrowserViewerPage>(Screen.CurrentPage);
@@ -199,6 +195,7 @@ namespace TorreRio.Tests
                 var webView = page.Content.Descendants().OfType<AdvancedWebView>().Single();
                 var control = ((WebViewRenderer)Platform.GetRenderer(webView)).Control;
                 Assert.Equal(webView.Url, control.Url);
+                Assert.Equal(title, control.Title);
                 Assert.True(control.Settings.JavaScriptEnabled);
             }
         }

@@ -96,7 +96,7 @@ namespace Android.StandIn
 
         /// <summary>
         /// The phone's data folder: the app's preferences (shared_prefs), its files folder (files,
-        /// which is the Personal folder) and the logcat.
+        /// which is the Personal folder), the permissions granted to it and the logcat.
         /// </summary>
         public static string DataFolder { get; private set; }
 
@@ -164,6 +164,14 @@ namespace Android.StandIn
             // The app's files folder is its Personal folder, as on Android; on Linux, .NET takes
             // that folder from XDG_DOCUMENTS_DIR.
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", files);
+            // What the user granted stays granted across starts.
+            if (File.Exists(GrantedFile))
+            {
+                lock (_lock)
+                {
+                    _granted.UnionWith(File.ReadAllLines(GrantedFile));
+                }
+            }
 
             App = Install();
             _looper = Looper.StartMainThread();
@@ -363,6 +371,19 @@ namespace Android.StandIn
         }
 
         /// <summary>
+        /// The system stops the app's running services, as battery saving does: each is destroyed
+        /// without a command of the app's, and no setting of the app changes.
+        /// </summary>
+        public static void StopServices()
+        {
+            foreach (var service in RunningServices())
+            {
+                StopService(service.GetType());
+            }
+            RunOnMainThread(() => { });
+        }
+
+        /// <summary>
         /// The job services of the scheduled jobs.
         /// </summary>
         public static IReadOnlyList<Type> ScheduledJobs
@@ -555,9 +576,9 @@ namespace Android.StandIn
             lock (_lock)
             {
                 // Only a permission that the manifest declares can be granted.
-                if (App.Permissions.Contains(permission))
+                if (App.Permissions.Contains(permission) && _granted.Add(permission))
                 {
-                    _granted.Add(permission);
+                    File.WriteAllLines(GrantedFile, _granted);
                 }
                 return _granted.Contains(permission) ? Permission.Granted : Permission.Denied;
             }
@@ -692,6 +713,12 @@ namespace Android.StandIn
                     StartAppActivity(type, intent);
                 });
                 return;
+            }
+            // As the browser prints the address it opens, another app's screen prints its action;
+            // the chooser has a line of its own on the screen.
+            if (intent.Action != Intent.ActionChooser)
+            {
+                Console.WriteLine($"[{(intent.Action?.StartsWith("android.settings.") == true ? "settings" : "activity")}] {intent.Action}");
             }
             lock (_lock)
             {
@@ -925,6 +952,8 @@ namespace Android.StandIn
                 OnUncaughtException(e);
             }
         }
+
+        private static string GrantedFile => Path.Combine(DataFolder, "granted_permissions.txt");
 
         private static int SignalLevel(int slot) => _signal.TryGetValue(slot, out int level) ? level : GOOD_SIGNAL;
 

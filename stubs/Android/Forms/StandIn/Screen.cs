@@ -37,6 +37,8 @@ namespace Android.StandIn
   call <slot> ringing|offhook|idle [<number>]
   signal <slot> <0-4>                the signal level of the SIM in the slot
   network on|off
+  kill                               the system stops the app's running services (as battery saving does)
+  jobs                               the waiting scheduled jobs and periodic work run now (as after 15 minutes)
   screen                             print the screen again
   help
   quit";
@@ -542,6 +544,10 @@ namespace Android.StandIn
                     case "network":
                         Phone.NetworkOn = rest == "on" ? true : rest == "off" ? false : throw new ArgumentException("network on|off");
                         return "network " + rest;
+                    case "kill":
+                        Phone.StopServices();
+                        return "the system stopped the app's services";
+                    case "jobs": return Jobs();
                     case "screen": return "the screen:";
                     case "help": return Help;
                     default: return $"unknown command \"{verb}\"; type help";
@@ -814,6 +820,18 @@ namespace Android.StandIn
             }
             Phone.CompleteActivityForResult(Result.Ok, data);
             return $"picked {files.Count} file(s)";
+        }
+
+        /// <summary>
+        /// What waits for its interval runs now; the work runs on this thread, a background one, as
+        /// the work manager's does.
+        /// </summary>
+        private static string Jobs()
+        {
+            int jobs = Phone.ScheduledJobs.Count, work = Phone.PeriodicWork.Count;
+            Phone.RunScheduledJobs();
+            Phone.RunPeriodicWork();
+            return $"ran {jobs} job(s) and {work} periodic work";
         }
 
         private static string[] Arguments(string rest, int count, string usage)
