@@ -12,6 +12,19 @@ namespace TorreRio.Droid {
             }
         }
         
+        public partial class Drawable {
+            
+            // aapt resource value: 0x7f070073
+            public const int ic_notification =  2131165299;
+            
+            static Drawable() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Drawable() {
+            }
+        }
+        
         public partial class Xml {
             
             // aapt resource value: 0x7f110000

@@ -22,17 +22,16 @@ namespace TorreRio.Core
             string value = reader.Value?.ToString();
             if (string.IsNullOrEmpty(value)) { return null; }
             byte[] valueBytes = System.Convert.FromBase64String(value);
-            // The target type is not passed, so this yields Newtonsoft's untyped result rather
-            // than objectType.
-            return JsonConvert.DeserializeObject(Encoding.UTF8.GetString(valueBytes));
+            // Read back as objectType, so a typed property gets its own type.
+            return JsonConvert.DeserializeObject(Encoding.UTF8.GetString(valueBytes), objectType);
         }
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
             string json = JsonConvert.SerializeObject(value);
             byte[] valueBytes = Encoding.UTF8.GetBytes(json);
-            // Written raw, so the base64 text goes out unquoted.
-            writer.WriteRawValue(System.Convert.ToBase64String(valueBytes));
+            // Written as a JSON string, so the base64 text goes out quoted and reads back.
+            writer.WriteValue(System.Convert.ToBase64String(valueBytes));
         } 
 
         #endregion

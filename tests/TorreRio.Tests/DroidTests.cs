@@ -155,8 +155,9 @@ namespace TorreRio.Tests
                 Phone.RunScheduledJobs();
 
                 PhoneFixture.WaitUntil(() => Phone.IsServiceRunning(typeof(EndlessService)));
-                // The job scheduled the next check.
+                // The job scheduled the next check and finished its own run.
                 Assert.Contains(typeof(CheckerJobService), Phone.ScheduledJobs);
+                PhoneFixture.WaitUntil(() => Phone.RunningJobs.Count == 0);
 
                 await PhoneFixture.StopService();
                 Phone.RunPeriodicWork();

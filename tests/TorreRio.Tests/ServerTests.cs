@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
@@ -169,12 +170,17 @@ namespace TorreRio.Tests
             var logger = EngineContext.Current.Resolve<ILogger>();
 
             logger.Info(1, "kept for later");
-            await logger.ProcessBuffer(1, true);
+            await Task.Delay(300);
+            var upload = logger.ProcessBuffer(1, true);
+            // Written while the failing upload is on its way, into a buffer of its own.
+            logger.Info(1, "written meanwhile");
+            await upload;
             await ServerFixture.CreateQueue(queueId);
             await logger.ProcessBuffer(1, true);
 
             var logs = ServerFixture.Queue(queueId)["Logs"].ToString();
-            Assert.Contains("kept for later", logs);
+            Assert.Single(Regex.Matches(logs, "kept for later"));
+            Assert.Contains("written meanwhile", logs);
             Assert.Contains("Send logs failed!", logs);
         }
 

@@ -1,19 +1,22 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading.Tasks;
 using System.Web;
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.StandIn;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using TorreRio.Controls;
+using TorreRio.Core;
 using TorreRio.Core.Infrastructure;
 using TorreRio.Core.Models;
 using TorreRio.Core.Services.Logging;
 using TorreRio.Core.Services.Platforms;
+using TorreRio.Models;
 using TorreRio.Droid.BackgroundServices;
 using TorreRio.Views;
 using Xamarin.Forms.Platform.Android;
@@ -129,6 +132,12 @@ namespace TorreRio.Tests
             Do("tap Agree and continue", "tapped");
             Screen.WaitFor("Invalid queue id!");
             Do("reply OK", "pressed");
+            // An id of another length is refused even where the server knows it.
+            await ServerFixture.CreateQueue("12345");
+            Do("enter 1 12345", "entered");
+            Do("tap Agree and continue", "tapped");
+            Screen.WaitFor("Invalid queue id!");
+            Do("reply OK", "pressed");
             Assert.IsType<Welcome3Page>(Screen.CurrentPage);
             Assert.False(EngineContext.Current.ApplicationSettings.IsAnySlotSet());
 
@@ -166,6 +175,19 @@ namespace TorreRio.Tests
         }
 
         [Fact]
+        public void MenuItemCollection_TellsWhenItGainsOrLosesItems()
+        {
+            var items = new MenuItemCollection<GlobalTabMenuItemType>();
+            var hasItems = new List<bool>();
+            items.PropertyChanged += (s, e) => hasItems.Add(items.HasItems);
+
+            items.Add(GlobalTabMenuModel.Items[0]);
+            items.Clear();
+
+            Assert.Equal(new[] { true, false }, hasItems);
+        }
+
+        [Fact]
         public async Task Help_OpensTheHelpAddressWithTheDeviceInfo()
         {
             await Launch(await NewQueue());
@@ -176,8 +198,9 @@ namespace TorreRio.Tests
             var address = new Uri(BrowserAddress("tap Open in browser"));
 
             Assert.Equal("help.galravex.example", address.Host);
-            var device = JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(HttpUtility.ParseQueryString(address.Query)["device"])));
-            Assert.Equal(EngineContext.Current.Resolve<IDeviceService>().GetDeviceId(), (string)device["DeviceId"]);
+            // The device info reads back through its converter, as a typed value.
+            var device = JsonConvert.DeserializeObject<Dictionary<string, string>>(HttpUtility.ParseQueryString(address.Query)["device"], new Base64JsonConverter());
+            Assert.Equal(EngineContext.Current.Resolve<IDeviceService>().GetDeviceId(), device["DeviceId"]);
         }
 
         [Fact]
@@ -197,6 +220,7 @@ namespace TorreRio.Tests
                 Assert.Equal(webView.Url, control.Url);
                 Assert.Equal(title, control.Title);
                 Assert.True(control.Settings.JavaScriptEnabled);
+                Assert.False(control.Settings.AllowUniversalAccessFromFileURLs);
             }
         }
 
@@ -286,6 +310,12 @@ namespace TorreRio.Tests
             Do("pick content://files/a.txt content://files/b.png", "picked 2");
 
             Assert.Contains("files chosen: content://files/a.txt, content://files/b.png", Screen.WaitFor("files chosen:"));
+
+            // A chooser that answers Ok without an intent hands the page no file.
+            Do("upload", "the phone's file chooser is open");
+            Phone.CompleteActivityForResult(Android.App.Result.Ok, null);
+            var webView = Screen.CurrentPage.Descendants().OfType<AdvancedWebView>().Single();
+            Assert.Empty(((WebViewRenderer)Platform.GetRenderer(webView)).Control.ChosenFiles);
         }
     }
 }

@@ -51,6 +51,25 @@ namespace TorreRio.Models
         }
         public bool HasItems => Count > 0;
 
+        // Adding, removing and clearing items change HasItems.
+        protected override void InsertItem(int index, MenuItem<TItemType> item)
+        {
+            base.InsertItem(index, item);
+            OnPropertyChanged(nameof(HasItems));
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            base.RemoveItem(index);
+            OnPropertyChanged(nameof(HasItems));
+        }
+
+        protected override void ClearItems()
+        {
+            base.ClearItems();
+            OnPropertyChanged(nameof(HasItems));
+        }
+
 
 
         public event PropertyChangedEventHandler PropertyChanged;

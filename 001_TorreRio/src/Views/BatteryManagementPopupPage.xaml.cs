@@ -37,8 +37,8 @@ namespace TorreRio.Views
         protected override bool OnBackgroundClicked()
         {
             // This override cannot await, so it blocks until the agreement is saved before the
-            // base class closes the popup.
-            SetAgreeStatus().Wait();
+            // base class closes the popup; the save runs off the UI thread, which it may need.
+            Task.Run(SetAgreeStatus).Wait();
             return base.OnBackgroundClicked();
         }
 

@@ -42,7 +42,8 @@ namespace TorreRio.Views
                 // exact activeSimFrame resource, and 2 for any other style.
                 int slot = sim1Frame.Style == Resources["activeSimFrame"] ? 1 : 2;
 
-                if (!string.IsNullOrEmpty(queueId) || queueId.Length != 10)
+                // Only a ten-character id goes to the server; any other gets the alert below.
+                if (!string.IsNullOrEmpty(queueId) && queueId.Length == 10)
                 {
                     IGalraVexClient apiClient = EngineContext.Current.Resolve<IGalraVexClient>();
                     bool exists = await apiClient.ExistSettings(slot, queueId);

@@ -25,7 +25,7 @@ namespace TorreRio.Droid.BackgroundServices
 			deviceService.ScheduleTaskChecker();
 
 			// The work runs on a separate task; returning true tells the scheduler the job is
-			// still running, but jobFinished is never called.
+			// still running until JobFinished is called when the work ends.
 			Task.Factory.StartNew(async () =>
 			{
 				try
@@ -38,6 +38,11 @@ namespace TorreRio.Droid.BackgroundServices
 				catch (Exception ex)
 				{
 					logger.Fatal(0, $"CheckerJobService.Fatal: {ex.Message}");
+				}
+				finally
+				{
+					// The next check is already scheduled, so this run asks for no reschedule.
+					JobFinished(@params, false);
 				}
 			});
 

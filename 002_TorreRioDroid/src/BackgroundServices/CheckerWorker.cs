@@ -29,8 +29,8 @@ namespace TorreRio.Droid.BackgroundServices
 			var logger = EngineContext.Current.Resolve<ILogger>();
 			logger.Debug(0, $"CheckerWorker.DoWork {_guid}");
 
-			// The start is fire-and-forget, so success is returned before the start attempt
-			// completes and failures are only logged.
+			// DoWork runs on a background thread, so it waits for the start attempt before it
+			// returns success; failures are only logged.
 			Task.Factory.StartNew(async () =>
 			{
 				try
@@ -49,7 +49,7 @@ namespace TorreRio.Droid.BackgroundServices
 				{
 					logger.Fatal(0, $"CheckerWorker.Fatal: {ex.Message}");
 				}
-			});
+			}).Unwrap().Wait();
 
 			return Result.InvokeSuccess();
 		}

@@ -36,8 +36,8 @@ namespace TorreRio.Droid.BackgroundServices
         private PowerManager.WakeLock _wakeLock;
         private bool _isServiceStarted;
         /// <summary>
-        /// Guards against a second START arriving while StartService is still running; it is not
-        /// reset on the early return for an already started service.
+        /// Guards against a second START arriving while StartService is still running; it is reset
+        /// on every return, so a later START is heard again.
         /// </summary>
         private bool _starting;
         
@@ -112,14 +112,20 @@ namespace TorreRio.Droid.BackgroundServices
         {
             ILogger logger = EngineContext.Current.Resolve<ILogger>();
             logger.Debug(0, $"{nameof(EndlessService)}.{nameof(OnDestroy)}");
+            // Destroyed by the system without a STOP: the wake lock, the listeners and the loops
+            // are let go as STOP does.
+            if (_isServiceStarted)
+            {
+                StopService();
+            }
             
             base.OnDestroy();
         }
 
         private void StartService()
         {
-            // Once _starting is set to true, it returns to false only at the end of this method; a
-            // repeated START while already started leaves it true, so later starts return here.
+            // Once _starting is set to true, it returns to false when this method returns, also for
+            // a repeated START while already started.
             if (_starting)
             {
                 return;
@@ -128,6 +134,7 @@ namespace TorreRio.Droid.BackgroundServices
             _starting = true;
             if (_isServiceStarted)
             {
+                _starting = false;
                 return;
             }
             
@@ -508,7 +515,7 @@ namespace TorreRio.Droid.BackgroundServices
                 .SetContentTitle("GalraVex Service")
                 .SetContentText("GalraVex Service is running!")
                 .SetContentIntent(pendingIntent)
-                .SetSmallIcon(2131165299)
+                .SetSmallIcon(Resource.Drawable.ic_notification)
                 .SetTicker("GalraVex Ticker")
                 .Build();
         }

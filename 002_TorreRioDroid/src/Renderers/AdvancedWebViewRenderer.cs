@@ -30,7 +30,8 @@ namespace TorreRio.Droid.Renderers
             var nativeWebView = base.CreateNativeControl();
             nativeWebView.Settings.JavaScriptEnabled = true;
             nativeWebView.Settings.SetPluginState(Android.Webkit.WebSettings.PluginState.On);
-            nativeWebView.Settings.AllowUniversalAccessFromFileURLs = true;
+            // Scripts of file URLs keep to their own origin.
+            nativeWebView.Settings.AllowUniversalAccessFromFileURLs = false;
 
             return nativeWebView;
         }
@@ -88,10 +89,9 @@ namespace TorreRio.Droid.Renderers
     class AdvancedWebChromeClient : FormsWebChromeClient
     {
         /// <summary>
-        /// Static, so request codes from every instance collect here. Disposing any instance that
-        /// has an activity unregisters them all.
+        /// Per instance, so disposing one web view's client unregisters only its own request codes.
         /// </summary>
-        private static readonly List<int> _requestCodes = new List<int>();
+        private readonly List<int> _requestCodes = new List<int>();
         private Android.App.Activity _activity;
 
         public void SetContext(Context context)
@@ -151,7 +151,7 @@ namespace TorreRio.Droid.Renderers
                 {
                     results.Add(data.Data);
                 }
-                else if ((int)Android.OS.Build.VERSION.SdkInt >= 16 && data.ClipData != null)
+                else if ((int)Android.OS.Build.VERSION.SdkInt >= 16 && data?.ClipData != null)
                 {
                     for (int i = 0; i < data.ClipData.ItemCount; i++)
                     {

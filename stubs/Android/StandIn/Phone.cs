@@ -66,6 +66,7 @@ namespace Android.StandIn
         private static readonly SortedDictionary<int, Notification> _notifications = new SortedDictionary<int, Notification>();
         private static readonly List<NotificationChannel> _channels = new List<NotificationChannel>();
         private static readonly Dictionary<int, (JobInfo Job, Timer Timer)> _jobs = new Dictionary<int, (JobInfo, Timer)>();
+        private static readonly Dictionary<int, JobInfo> _runningJobs = new Dictionary<int, JobInfo>();
         private static readonly Dictionary<string, (PeriodicWorkRequest Request, Timer Timer)> _work = new Dictionary<string, (PeriodicWorkRequest, Timer)>();
         private static readonly Dictionary<string, ISharedPreferences> _preferences = new Dictionary<string, ISharedPreferences>();
         private static readonly List<Intent> _startedActivities = new List<Intent>();
@@ -138,6 +139,7 @@ namespace Android.StandIn
                     work.Timer.Dispose();
                 }
                 _jobs.Clear();
+                _runningJobs.Clear();
                 _work.Clear();
                 _signal.Clear();
                 _inbox.Clear();
@@ -393,6 +395,20 @@ namespace Android.StandIn
                 lock (_lock)
                 {
                     return _jobs.Values.Select(j => j.Job.Service.Type).ToList();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The job services of the jobs that started and have not finished yet.
+        /// </summary>
+        public static IReadOnlyList<Type> RunningJobs
+        {
+            get
+            {
+                lock (_lock)
+                {
+                    return _runningJobs.Values.Select(j => j.Service.Type).ToList();
                 }
             }
         }
@@ -786,6 +802,22 @@ namespace Android.StandIn
             }
         }
 
+        internal static void FinishJob(int jobId, bool wantsReschedule)
+        {
+            JobInfo job;
+            lock (_lock)
+            {
+                if (!_runningJobs.Remove(jobId, out job))
+                {
+                    throw new InvalidOperationException($"Job {jobId} is not running.");
+                }
+            }
+            if (wantsReschedule)
+            {
+                ScheduleJob(job);
+            }
+        }
+
         internal static void CancelJobs()
         {
             lock (_lock)
@@ -935,7 +967,18 @@ namespace Android.StandIn
                 StartProcess();
                 var service = (JobService)Create(job.Service.Type);
                 service.OnCreate();
-                service.OnStartJob(new JobParameters(job.Id));
+                lock (_lock)
+                {
+                    _runningJobs[job.Id] = job;
+                }
+                // False: the job's work is done already.
+                if (!service.OnStartJob(new JobParameters(job.Id)))
+                {
+                    lock (_lock)
+                    {
+                        _runningJobs.Remove(job.Id);
+                    }
+                }
             });
         }
 

@@ -260,6 +260,8 @@ namespace TorreRio.Droid.Services.Logging
                 await settingsService.SaveSettingsPart(applicationStatusLog);
 
                 logs = buffer.Select(i => i.Value).ToArray();
+                // The batch leaves the buffer while it is sent; a failure below puts it back once.
+                buffer.Clear();
 
                 var apiClient = EngineContext.Current.Resolve<IGalraVexClient>();
                 var saved = await apiClient.Log(slot, logs.Select(i => new LogRequestData
@@ -285,7 +287,16 @@ namespace TorreRio.Droid.Services.Logging
                 // The failure note is only a Warning, so by itself it does not trigger a send.
                 buffer.TryAdd(Guid.NewGuid(), new LogItem(LogLevel.Warning, ex.Message, ""));
 
-                _logBuffer.TryAdd(slot, buffer);
+                // Merged, because writers may have created a new buffer while the batch was sent.
+                _logBuffer.AddOrUpdate(slot, buffer, (key, current) =>
+                {
+                    foreach (var pair in buffer)
+                    {
+                        current.TryAdd(pair.Key, pair.Value);
+                    }
+
+                    return current;
+                });
             }
             finally
             {

@@ -1,6 +1,6 @@
 // Stands in for android.app.job: the JobScheduler keeps each job by id and runs it once its
 // minimum latency has passed (or when the tester runs the jobs at once), on the main thread
-// through the JobService the job names.
+// through the JobService the job names; a job whose OnStartJob returns true runs until JobFinished.
 using System;
 using Android.Content;
 using Android.OS;
@@ -13,6 +13,11 @@ namespace Android.App.Job
         public abstract bool OnStartJob(JobParameters @params);
 
         public abstract bool OnStopJob(JobParameters @params);
+
+        /// <summary>
+        /// The job's work is done: it no longer runs, and it is scheduled again if asked.
+        /// </summary>
+        public void JobFinished(JobParameters @params, bool wantsReschedule) => Phone.FinishJob(@params.JobId, wantsReschedule);
 
         public sealed override IBinder OnBind(Intent intent) => null;
     }
