@@ -10,7 +10,6 @@ using Android.StandIn;
 using Android.Telephony;
 using AndroidX.Work;
 using TorreRio.Core.Infrastructure;
-using TorreRio.Core.Infrastucture;
 using TorreRio.Core.Services.Platforms;
 using TorreRio.Droid.BackgroundServices;
 using TorreRio.Droid.Services.Platforms;

@@ -8,7 +8,6 @@ using Android.StandIn;
 using Android.Telephony;
 using Newtonsoft.Json.Linq;
 using TorreRio.Core.Infrastructure;
-using TorreRio.Core.Infrastucture;
 using TorreRio.Core.Models;
 using TorreRio.Core.Services;
 using TorreRio.Core.Services.Logging;

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using TorreRio.Core.Entities.Sys;
 using TorreRio.Core.Infrastructure;
-using TorreRio.Core.Infrastucture;
 using TorreRio.Core.Models;
 using TorreRio.Core.Services.Logging;
 using TorreRio.Core.Services.Platforms;

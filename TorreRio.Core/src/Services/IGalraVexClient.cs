@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using TorreRio.Core.Entities.Sys;
-using TorreRio.Core.Infrastucture;
+using TorreRio.Core.Infrastructure;
 using TorreRio.Core.Models;
 
 namespace TorreRio.Core.Services

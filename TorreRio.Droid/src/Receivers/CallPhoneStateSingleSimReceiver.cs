@@ -1,6 +1,5 @@
 using System;
 using Android.Content;
-using TorreRio.Core.Infrastucture;
 using TorreRio.Core.Infrastructure;
 using TorreRio.Core.Models;
 using TorreRio.Core.Services.Logging;

@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using TorreRio.Core.Infrastructure;
 using TorreRio.Core.Services;
 using TorreRio.Core.Services.Logging;
 using TorreRio.Core.Services.Platforms;
 
-namespace TorreRio.Core.Infrastucture
+namespace TorreRio.Core.Infrastructure
 {
     public enum CallStatus
     {
