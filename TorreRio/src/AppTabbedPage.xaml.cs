@@ -51,13 +51,13 @@ namespace TorreRio
                 {
                     // A missing or malformed version string fails TryParse, and then no prompt is
                     // shown.
-                    var lastVersion = Version.TryParse(mobileInfo.Mobile?.Version, out var v);
-                    var isNewVersion = lastVersion && AppInfo.Version < v;
+                    var hasVersion = Version.TryParse(mobileInfo.Mobile?.Version, out var lastVersion);
+                    var isNewVersion = hasVersion && AppInfo.Version < lastVersion;
                     if (isNewVersion)
                     {
                         var result = await DisplayAlert(
                             "New version",
-                            $"A new version {v} was released on {mobileInfo.Mobile.Released:dd.MM.yyyy}.\r\n\r\nPlease download the update.",
+                            $"A new version {lastVersion} was released on {mobileInfo.Mobile.Released:dd.MM.yyyy}.\r\n\r\nPlease download the update.",
                             "Download",
                             "Cancel");
 

@@ -17,7 +17,7 @@ namespace TorreRio.Droid.Listeners
 		/// </summary>
 		static Dictionary<int, SignalLevelType> _levels = new Dictionary<int, SignalLevelType>();
 
-		public static SignalLevelType GetSignalSupport(int slot)
+		public static SignalLevelType GetSignalLevel(int slot)
 		{
 			if (_levels.ContainsKey(slot))
 			{
@@ -26,7 +26,7 @@ namespace TorreRio.Droid.Listeners
 			return SignalLevelType.Unknown;
 		}
 
-		void SetSignalSupport(SignalLevelType level)
+		void SetSignalLevel(SignalLevelType level)
 		{
 			if (!_levels.ContainsKey(_slot))
 			{
@@ -39,24 +39,24 @@ namespace TorreRio.Droid.Listeners
 		{
 			var subscriptionManager = (SubscriptionManager)Application.Context.GetSystemService("telephony_subscription_service");
 			// Slots here are 1-based, while the platform slot index is 0-based.
-			var si = subscriptionManager.GetActiveSubscriptionInfoForSimSlotIndex(slot - 1);
+			var subscriptionInfo = subscriptionManager.GetActiveSubscriptionInfoForSimSlotIndex(slot - 1);
 
-			if (si == null)
+			if (subscriptionInfo == null)
 			{
 				throw new System.Exception($"No active subscription for slot '{slot}'");
 			}
 
 			// The listener's private subscription id field is set by reflection to this SIM's
 			// subscription id, so that callbacks come from this SIM.
-			Field mfield = Class.Superclass.GetDeclaredField("mSubId");
+			Field subIdField = Class.Superclass.GetDeclaredField("mSubId");
 
-			if (mfield == null)
+			if (subIdField == null)
 			{
 				throw new System.Exception("Field 'mSubId' does not exist!");
 			}
 
-			mfield.Accessible = true;
-			mfield.Set(this, si.SubscriptionId);
+			subIdField.Accessible = true;
+			subIdField.Set(this, subscriptionInfo.SubscriptionId);
 
 			_slot = slot;
 		}
@@ -66,11 +66,11 @@ namespace TorreRio.Droid.Listeners
 			base.OnSignalStrengthsChanged(signalStrength);
 
 			var level = (SignalLevelType)signalStrength.Level;
-			var savedLevel = GetSignalSupport(_slot);
+			var savedLevel = GetSignalLevel(_slot);
 
 			if (level != savedLevel)
 			{
-				SetSignalSupport(level);
+				SetSignalLevel(level);
 			}
 		}
 

@@ -10,7 +10,7 @@ namespace TorreRio.Droid.Listeners
 		/// <summary>
 		/// Shared by all instances; the event fires only when the level actually changes.
 		/// </summary>
-		public static SignalLevelType SignalSupport = SignalLevelType.Unknown;
+		public static SignalLevelType SignalLevel = SignalLevelType.Unknown;
 
 		public static event EventHandler SignalStrengthsChanged;
 
@@ -25,9 +25,9 @@ namespace TorreRio.Droid.Listeners
 			// signal levels.
 			var level = (SignalLevelType)signalStrength.Level;
 
-			if (level != SignalSupport)
+			if (level != SignalLevel)
 			{
-				SignalSupport = level;
+				SignalLevel = level;
 				SignalStrengthsChanged?.Invoke(this, EventArgs.Empty);
 			}
 		}

@@ -60,10 +60,10 @@ namespace TorreRio.Droid.Receivers
 				return;
 			}
 
-			var _logger = EngineContext.Current.Resolve<ILogger>();
+			var logger = EngineContext.Current.Resolve<ILogger>();
 			var callStateItem = CallStateManager.Current.GetCallStateItem(number);
 
-			_logger.Debug(0, $"CallPhoneStateReceiver.OnCallStateChanged [{number}] (state: {state}, call: {(callStateItem != null ? $"{callStateItem.ActualCallStatus} / p: {callStateItem.Primary}" : "- no call -")})");
+			logger.Debug(0, $"CallPhoneStateReceiver.OnCallStateChanged [{number}] (state: {state}, call: {(callStateItem != null ? $"{callStateItem.ActualCallStatus} / p: {callStateItem.Primary}" : "- no call -")})");
 
 			// An idle state with no tracked call for this number clears any remaining calls in the
 			// manager.
@@ -96,7 +96,7 @@ namespace TorreRio.Droid.Receivers
 					}
 					else
 					{
-						_logger.Debug(0, $"CallPhoneStateReceiver.OnCallStateChanged -> CallStateManager.CallInProgress");
+						logger.Debug(0, $"CallPhoneStateReceiver.OnCallStateChanged -> CallStateManager.CallInProgress");
 					}
 
 					break;
@@ -209,10 +209,10 @@ namespace TorreRio.Droid.Receivers
 		/// </summary>
 		public static void CallStateChanged(int slot, string number, Android.Telephony.CallState state)
 		{
-			var _logger = EngineContext.Current.Resolve<ILogger>();
+			var logger = EngineContext.Current.Resolve<ILogger>();
 			var callStateItem = CallStateManager.Current.GetCallStateItem(number);
 
-			_logger.Debug(slot, $"CallStateHelper.CallStateChanged({slot}, {number}, {state})");
+			logger.Debug(slot, $"CallStateHelper.CallStateChanged({slot}, {number}, {state})");
 
 			if (callStateItem == null && state == Android.Telephony.CallState.Idle)
 			{

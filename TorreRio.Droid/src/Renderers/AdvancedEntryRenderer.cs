@@ -7,8 +7,6 @@ using Android.Views;
 using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
-using ECEntry = TorreRio.Controls.AdvancedEntry;
-using EContentView = Xamarin.Forms.ContentView;
 
 [assembly: ExportRenderer(typeof(AdvancedEntry), typeof(TorreRio.Droid.Renderers.AdvancedEntryRenderer))]
 
@@ -33,7 +31,7 @@ namespace TorreRio.Droid.Renderers
             }
 
             // A plain Entry keeps the default native look.
-            if (!(e.NewElement is ECEntry element))
+            if (!(e.NewElement is AdvancedEntry element))
             {
                 return;
             }
@@ -43,9 +41,9 @@ namespace TorreRio.Droid.Renderers
             var top = (int)Context.ToPixels(element.Padding.Top);
             var bottom = (int)Context.ToPixels(element.Padding.Bottom);
             var left = (int)Context.ToPixels(element.Padding.Left);
-            var Right = (int)Context.ToPixels(element.Padding.Right);
+            var right = (int)Context.ToPixels(element.Padding.Right);
 
-            Control.SetPadding(left, top, Right, bottom);
+            Control.SetPadding(left, top, right, bottom);
 
             Control.SetBorder(element.BorderStyle, element.BorderColor, element.BorderWidth);
 

@@ -21,12 +21,12 @@ namespace TorreRio.Models
         /// Info shows this instance's guid and the refresh count, so a stale or duplicate instance
         /// and a stopped timer can be spotted on screen.
         /// </summary>
-        private Guid _g = Guid.NewGuid();
+        private Guid _instanceId = Guid.NewGuid();
         public string Info
         {
             get
             {
-                return $"{_g} ({_i})";
+                return $"{_instanceId} ({_refreshCount})";
             }
         }
 
@@ -45,7 +45,7 @@ namespace TorreRio.Models
             // real id. Value must not be null, because masking reads its Length.
             set
             {
-                SetProperty(ref _queueId, CypherQueueId(value));
+                SetProperty(ref _queueId, MaskQueueId(value));
             }
         }
 
@@ -306,7 +306,7 @@ namespace TorreRio.Models
         }
 
         #region program
-        private int _i = 0;
+        private int _refreshCount = 0;
         public MainPageModel()
         {
             // One refresh at construction means the page has values before the first timer tick.
@@ -328,7 +328,7 @@ namespace TorreRio.Models
         /// </summary>
         private void Init()
         {
-            _i++;
+            _refreshCount++;
             CheckPermissions();
             ReadValues();
             OnPropertyChanged("Info");
@@ -395,7 +395,7 @@ namespace TorreRio.Models
         /// "1234567890" becomes "12******90" and "12345" becomes "12*45". Ids of four or fewer
         /// characters come back unchanged, and an empty id stays empty.
         /// </summary>
-        private string CypherQueueId(string queueId)
+        private string MaskQueueId(string queueId)
         {
             var result = "";
             for (int i = 0; i < queueId.Length; i++)

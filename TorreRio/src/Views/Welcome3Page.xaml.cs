@@ -70,12 +70,12 @@ namespace TorreRio.Views
                         });
 
                         // Navigate to Home
-                        AppTabbedPage firstp = new AppTabbedPage();
+                        AppTabbedPage tabbedPage = new AppTabbedPage();
                         // The new home page goes in below the current root, and popping to root
                         // makes it the only page left, so the welcome steps drop out of the back
                         // stack.
                         Page rootPage = Navigation.NavigationStack[0];
-                        Navigation.InsertPageBefore(firstp, rootPage);
+                        Navigation.InsertPageBefore(tabbedPage, rootPage);
                         await Navigation.PopToRootAsync();
 
                         await System.Threading.Tasks.Task.Delay(2500);

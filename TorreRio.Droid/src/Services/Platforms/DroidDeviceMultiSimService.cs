@@ -30,7 +30,7 @@ namespace TorreRio.Droid.Services.Platforms
         /// </summary>
         public override Task<SignalLevelType> GetSignalStrength(int slot)
         {
-            return Task.FromResult(SignalStrengthsMultiSimPhoneStateListener.GetSignalSupport(slot));
+            return Task.FromResult(SignalStrengthsMultiSimPhoneStateListener.GetSignalLevel(slot));
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace TorreRio.Droid.Services.Platforms
         /// </summary>
         public override Task<SignalLevelType> GetSignalStrength(int slot)
         {
-            return Task.FromResult(SignalStrengthsSingleSimPhoneStateListener.SignalSupport);
+            return Task.FromResult(SignalStrengthsSingleSimPhoneStateListener.SignalLevel);
         }
 
         public override PhoneStateListener GetPhoneStateListener(int slot, out PhoneStateListenerFlags flags)
