@@ -53,7 +53,7 @@ namespace TorreRio.Core.Tasks
             {
                 OnError("Run request queue error", ex);
             }
-            return await Task.FromResult(false);
+            return false;
         }
 
         #endregion

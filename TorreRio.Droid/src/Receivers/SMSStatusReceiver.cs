@@ -44,7 +44,7 @@ namespace TorreRio.Droid.Receivers
 				}
 				catch { }
 
-				var sender = (SMSSender)intent.GetIntExtra("api_sms_sender", 1);
+				var sender = (SMSSender)intent.GetIntExtra("api_sms_sender", (int)SMSSender.Message);
 
 				if (id == Guid.Empty)
 				{
@@ -71,7 +71,7 @@ namespace TorreRio.Droid.Receivers
 					TotalParts = totalParts,
 					Status = status
 				};
-				var response = await client.UpdateMessage(slot, request);
+				await client.UpdateMessage(slot, request);
 
 				var deviceService = EngineContext.Current.Resolve<IDroidDeviceService>();
 				// The receiver is unregistered only after the server update returns; if the update
@@ -95,7 +95,7 @@ namespace TorreRio.Droid.Receivers
 		{
 			// Any result code other than Ok, including radio or generic failures, is reported as
 			// not sent.
-			if ((int)ResultCode == (int)Android.App.Result.Ok)
+			if (ResultCode == Android.App.Result.Ok)
 			{
 				return UpdateMessageStatus.Sent;
 			}
@@ -110,7 +110,7 @@ namespace TorreRio.Droid.Receivers
 
 		protected override UpdateMessageStatus GetStatus()
 		{
-			if ((int)ResultCode == (int)Android.App.Result.Ok)
+			if (ResultCode == Android.App.Result.Ok)
 			{
 				return UpdateMessageStatus.Delivered;
 			}

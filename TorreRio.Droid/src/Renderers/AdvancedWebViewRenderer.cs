@@ -151,7 +151,7 @@ namespace TorreRio.Droid.Renderers
                 {
                     results.Add(data.Data);
                 }
-                else if ((int)Android.OS.Build.VERSION.SdkInt >= 16 && data?.ClipData != null)
+                else if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.JellyBean && data?.ClipData != null)
                 {
                     for (int i = 0; i < data.ClipData.ItemCount; i++)
                     {
@@ -160,8 +160,7 @@ namespace TorreRio.Droid.Renderers
                     }
                 }
             }
-            var returnValue = results.ToArray();
-            return returnValue;
+            return results.ToArray();
         }
 
         public void UnregisterMultipleCallbacks()

@@ -3,6 +3,7 @@ namespace Android.OS
 {
     public enum BuildVersionCodes
     {
+        JellyBean = 16,
         O = 26,
         S = 31,
         Tiramisu = 33

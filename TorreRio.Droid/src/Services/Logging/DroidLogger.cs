@@ -84,8 +84,6 @@ namespace TorreRio.Droid.Services.Logging
             {
                 try
                 {
-                    var log = item.ToShortString();
-
                     AppendLog(slot, item);
                 }
                 catch (Exception ex)

@@ -91,8 +91,7 @@ namespace TorreRio.Droid.Services.Platforms
         ISharedPreferences GetSharedPreferences()
         {
             Context context = Application.Context;
-            var preferences = context.GetSharedPreferences(KEY, FileCreationMode.MultiProcess);
-            return preferences;
+            return context.GetSharedPreferences(KEY, FileCreationMode.MultiProcess);
         }
 
         public async Task SaveSettingsPart<T>(T settingsPart) where T : class, ISettingsPart
